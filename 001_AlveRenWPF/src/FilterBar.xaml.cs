@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using AlveRen.Utilities;
 
 namespace AlveRen.WPF
 {
@@ -29,7 +28,7 @@ namespace AlveRen.WPF
 
         private void BtnAgregarFiltro_Click(object sender, RoutedEventArgs e)
         {
-            object res = Wind.Mostrar(new FilterAdd() { Filtros=this.Filtros,FiltrosSeleccionados=this.FiltrosSeleccionados }, "Agregar filtro", Data.PantallaPrincipal, 400, 600, false, false, false);
+            object res = Wind.Show(new FilterAdd() { Filtros=this.Filtros,FiltrosSeleccionados=this.FiltrosSeleccionados }, "Agregar filtro", Data.PantallaPrincipal, 400, 600, false, false, false);
             if (res != null)
             {
                 FiltroSeleccionado selected = (FiltroSeleccionado)res;
@@ -98,7 +97,7 @@ namespace AlveRen.WPF
             FiltroSeleccionado f = (FiltroSeleccionado)c.Tag;
             // Only FiltroActual is passed, so the dialog skips the filter list and shows that
             // filter's options.
-            object res = Wind.Mostrar(new FilterAdd() { FiltroActual = f.Filtro }, "Cambiar opción", Data.PantallaPrincipal, 400, 400, false, false, false);
+            object res = Wind.Show(new FilterAdd() { FiltroActual = f.Filtro }, "Cambiar opción", Data.PantallaPrincipal, 400, 400, false, false, false);
             if(res!=null)
             {
                 FiltroSeleccionado selected = (FiltroSeleccionado)res;

@@ -51,7 +51,7 @@ namespace AlveRen.WPF
     public static class Data
     {
         /// <summary>
-        /// FilterBar passes this window to every Wind.Mostrar call.
+        /// FilterBar passes this window to every Wind.Show call.
         /// </summary>
         public static Window PantallaPrincipal { get; set; }
     }

@@ -1,4 +1,3 @@
-using AlveRen.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 

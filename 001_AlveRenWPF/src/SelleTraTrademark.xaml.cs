@@ -20,7 +20,7 @@ namespace AlveRen.WPF
 
         private void BtnSelleTra_Click(object sender, RoutedEventArgs e)
         {
-            Wind.Mostrar(new SelleTraInfo(), "SelleTra", VentanaPadre, 450, 700, false, false, false);
+            Wind.Show(new SelleTraInfo(), "SelleTra", VentanaPadre, 450, 700, false, false, false);
         }
 
         /// <summary>

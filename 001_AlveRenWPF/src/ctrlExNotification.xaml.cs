@@ -49,7 +49,7 @@ namespace AlveRen.WPF
             ctrlExNotification control = new ctrlExNotification();
             control.ItemEx = ex;
 
-            object Dialog = Wind.Show(control, "Error interno no controlado", MainMenu.windowStatic, 500, 550, false, false, false);
+            object Dialog = Wind.Show(control, "Error interno no controlado", Data.PantallaPrincipal, 500, 550, false, false, false);
             return Dialog;
         }
 
