@@ -83,21 +83,21 @@ namespace SportServiceDesktop.Vistas
                 // Any status other than ACTIVO becomes ACTIVO.
                 if (ReservaActual.Estado == "ACTIVO") ReservaActual.Estado = "INACTIVO";
                 else ReservaActual.Estado = "ACTIVO";
-                var res = new AlveRen.Sql.Comando(null);
+                var res = new AlveRen.Sql.Comando();
                 Loading.SetCargando(this, "Cambiando...", null);
-                res = await System.Threading.Tasks.Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ReservaActual, null));
+                res = await System.Threading.Tasks.Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ReservaActual));
                 Loading.RemoveCargando(this);
                 switch (res.TipoRespuesta)
                 {
-                    case AlveRen.Sql.TipoRespuesta.Exitoso:
+                    case AlveRen.Sql.TipoRespuesta.Ok:
                         // On success the booking is fetched again by Id and redrawn from the
                         // stored copy.
                         await CargarReserva();
                         break;
-                    case AlveRen.Sql.TipoRespuesta.Error:
+                    case AlveRen.Sql.TipoRespuesta.ErrorInterno:
                         Mensaje.Show(res.Error, "Error Interno");
                         break;
-                    case AlveRen.Sql.TipoRespuesta.NoValido:
+                    case AlveRen.Sql.TipoRespuesta.ErrorInvalidos:
                         Mensaje.Show(res.Error, "Datos Inválidos");
                         break;
                 }

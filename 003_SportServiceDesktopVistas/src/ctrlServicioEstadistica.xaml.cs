@@ -1,7 +1,6 @@
 using AlveRen.Web;
 using AlveRen.WPF;
 using LiveCharts;
-using LiveCharts.Configurations;
 using LiveCharts.Events;
 using LiveCharts.Wpf;
 using Microsoft.Win32;

@@ -1,7 +1,5 @@
-using AlveRen.MateDialog;
 using AlveRen.Web;
 using AlveRen.WPF;
-using AlveRen.WPF.Input;
 using AlveRen.WPF.Scheduler;
 using SportServiceModel;
 using System.Collections.Generic;
@@ -57,7 +55,7 @@ namespace SportServiceDesktop.Vistas
             // All rows exist before the control renders and the date is set.
             Agenda.RenderizarControl();
             Agenda.ActualizarFecha();
-            Agenda.CambiarTipo(TipoScheduler.Todo);
+            Agenda.CambiarTipo(TipoScheduler.Dia);
             }
 
         private ImageSource GetImage(Servicio servicio)

@@ -1,5 +1,4 @@
 using AlveRen.Web;
-using SportService;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -88,27 +88,27 @@ namespace SportServiceDesktop.Vistas
         {
             ClienteActual = GetObjeto();
 
-            Comando res = new Comando(null);
+            Comando res = new Comando();
 
             Loading.SetCargando(this, "Guardando...", null);
 
 
-            res = await Task.Run(() => WebQuery.SaveObject(ClienteActual, null));
+            res = await Task.Run(() => WebQuery.SaveObject(ClienteActual));
 
 
             Loading.RemoveCargando(this);
 
             switch (res.TipoRespuesta)
             {
-                case TipoRespuesta.Correcto:
+                case TipoRespuesta.Ok:
                     Mensaje.Show("Datos Guardados");
                     // The saved client is passed back to the caller; cancel passes null.
                     Wind.Close(ClienteActual, this);
                     break;
-                case TipoRespuesta.MensajeError:
+                case TipoRespuesta.ErrorInterno:
                     Mensaje.Show(res.Error, "Error Interno");
                     break;
-                case TipoRespuesta.MensajeUsuario:
+                case TipoRespuesta.ErrorInvalidos:
                     Mensaje.Show(res.Error, "Datos Inválidos");
                     break;
                 // Any other response leaves the form open with no message.

@@ -112,18 +112,18 @@ namespace SportServiceDesktop.Vistas
             //RESPUESTA
             switch (res.TipoRespuesta)
             {
-                case TipoRespuesta.OK:
+                case TipoRespuesta.Ok:
                     //ok
                     Mensaje.Show("Datos Guardados");
                     // The saved payment becomes the dialog result, while cancelling closes with
                     // null.
                     Wind.Close(PagoActual, this);
                     break;
-                case TipoRespuesta.Error:
+                case TipoRespuesta.ErrorInterno:
                     //error
                     Mensaje.Show(res.Error, "Error Interno");
                     break;
-                case TipoRespuesta.Invalido:
+                case TipoRespuesta.ErrorInvalidos:
                     Mensaje.Show(res.Error, "Datos Inválidos");
                     break;
             }

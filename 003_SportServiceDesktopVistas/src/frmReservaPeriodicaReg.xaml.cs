@@ -132,18 +132,18 @@ namespace SportServiceDesktop.Vistas
             res = await Task.Run(() => WebQuery.SaveObject(ReservaActual));
             AlveRen.WPF.Loading.RemoveCargando(this);
 
-            // On ERROR or DETERMINADO the form stays open, so the user can correct the data and
+            // On ErrorInterno or ErrorInvalidos the form stays open, so the user can correct the data and
             // save again.
             switch (res.TipoRespuesta)
             {
-                case TipoRespuesta.OK:
+                case TipoRespuesta.Ok:
                     AlveRen.WPF.Mensaje.Show("Datos Guardados");
                     AlveRen.WPF.Wind.Close(ReservaActual, this);
                     break;
-                case TipoRespuesta.ERROR:
+                case TipoRespuesta.ErrorInterno:
                     AlveRen.WPF.Mensaje.Show(res.Error, "Error Interno");
                     break;
-                case TipoRespuesta.DETERMINADO:
+                case TipoRespuesta.ErrorInvalidos:
                     AlveRen.WPF.Mensaje.Show(res.Error, "Datos Inválidos");
                     break;
             }

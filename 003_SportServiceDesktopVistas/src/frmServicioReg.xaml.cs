@@ -87,8 +87,8 @@ namespace SportServiceDesktop.Vistas
             {
                 // The saved object is passed back to whoever opened the form.
                 case AlveRen.Sql.TipoRespuesta.Ok: Mensaje.Show("Datos Guardados"); Wind.Close(ServicioActual, this); break;
-                case AlveRen.Sql.TipoRespuesta.ErrorSistema: Mensaje.Show(res.Error, "Error Interno"); break;
-                case AlveRen.Sql.TipoRespuesta.ErrorSql: Mensaje.Show(res.Error, "Datos Inválidos"); break;
+                case AlveRen.Sql.TipoRespuesta.ErrorInterno: Mensaje.Show(res.Error, "Error Interno"); break;
+                case AlveRen.Sql.TipoRespuesta.ErrorInvalidos: Mensaje.Show(res.Error, "Datos Inválidos"); break;
             }
         }
 
