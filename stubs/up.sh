@@ -29,11 +29,11 @@ if ! su postgres -c "psql -lqt" | cut -d'|' -f1 | grep -qw "$RESERVAS_DB_NAME"; 
   [ "${1:-}" = test ] || sql "-d $RESERVAS_DB_NAME" < stubs/seed.sql
 fi
 
-if [ ! -f "$RESERVAS_CERT" ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 825 -subj /CN=localhost \
-    -addext subjectAltName=DNS:localhost -keyout "$RESERVAS_KEY" -out "$RESERVAS_CERT" 2>/dev/null
-  cp "$RESERVAS_CERT" /usr/local/share/ca-certificates/reservas-localhost.crt
-  update-ca-certificates >/dev/null
+[ -f "$RESERVAS_CERT" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 825 -subj /CN=localhost \
+  -addext subjectAltName=DNS:localhost -keyout "$RESERVAS_KEY" -out "$RESERVAS_CERT" 2>/dev/null
+confiable=/usr/local/share/ca-certificates/reservas-localhost.crt
+if ! cmp -s "$RESERVAS_CERT" "$confiable"; then
+  cp "$RESERVAS_CERT" "$confiable" && update-ca-certificates >/dev/null 2>&1
 fi
 
 dotnet build stubs/ReservasServer -v q -nologo >/dev/null
