@@ -27,7 +27,8 @@ public static class Mapeo
     /// </summary>
     public static List<object> Leer(NpgsqlConnection con, Type tipo, string condicion, params (string, object)[] parametros)
     {
-        string columnas = string.Join(", ", Campos(tipo).Select(c => c.Campo.subQuery != null ? $"({c.Campo.subQuery}) AS {c.Campo.Nombre}" : c.Campo.Nombre));
+        var campos = Campos(tipo).ToList();
+        string columnas = string.Join(", ", campos.Select(c => c.Campo.subQuery != null ? $"({c.Campo.subQuery}) AS {c.Campo.Nombre}" : c.Campo.Nombre));
         string sql = $"SELECT {columnas} FROM {tipo.Name}" + (string.IsNullOrWhiteSpace(condicion) ? "" : " WHERE " + condicion) + " ORDER BY Id";
 
         List<Dictionary<string, object>> filas = new();
@@ -49,7 +50,7 @@ public static class Mapeo
         foreach (Dictionary<string, object> fila in filas)
         {
             object objeto = Activator.CreateInstance(tipo);
-            foreach ((PropertyInfo propiedad, CampoAttribute campo) in Campos(tipo))
+            foreach ((PropertyInfo propiedad, CampoAttribute campo) in campos)
             {
                 object valor = fila[campo.Nombre];
                 if (valor is DBNull)
