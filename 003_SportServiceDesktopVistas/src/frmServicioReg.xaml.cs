@@ -55,6 +55,8 @@ namespace SportServiceDesktop.Vistas
             if (rbnHoras.IsChecked == true) ServicioActual.Intervalo = "HORA";
             if (rbnDias.IsChecked == true) ServicioActual.Intervalo = "DIA";
             ServicioActual.Entidad = Sesion.UsuarioActual.Entidad;
+            if (string.IsNullOrWhiteSpace(ServicioActual.Id))
+                ServicioActual.Estado = "ACTIVO";
             return ServicioActual;
         }
 
