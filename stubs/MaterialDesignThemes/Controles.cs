@@ -1,5 +1,6 @@
 // Stand-in for the MaterialDesignThemes package (not served here): plain WPF controls with the
-// members SportService calls. The icon art is missing: a PackIcon is a blank placeholder.
+// members SportService calls. The icon art is missing: a PackIcon is a blank placeholder, an outlined
+// box in its Foreground, 16x16 unless sized (the theme dictionary's style).
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
