@@ -135,6 +135,10 @@ namespace SportService.Tests
             Assert.Equal((new DateTime(2030, 4, 3, 19, 0, 0), "RESERVA", reserva.Id), (calculada.FechaInicio, calculada.Estado, calculada.ReservaPeriodica.Id));
             Assert.Empty(WebQuery.RequestMethod<List<Estancia>>("getEstanciasAndRservasPeriodicas", "fecha", "04/04/2030", "servicio", servicio.Id, "entidad", entidad.Id));
 
+            // A day confirmed through "Reservar": the stored stay at the booking's hours stands alone.
+            Estancia confirmada = NuevaEstancia(servicio, cliente, new DateTime(2030, 4, 5, 19, 0, 0), 2);
+            Assert.Equal(new[] { confirmada.Id }, WebQuery.RequestMethod<List<Estancia>>("getEstanciasAndRservasPeriodicas", "fecha", "05/04/2030", "servicio", servicio.Id, "entidad", entidad.Id).Select(e => e.Id));
+
             // frmEstanciaReg's cancel of that day.
             Guardar(new ReservaPeriodicaDetalle { Estado = "CANCELA", Fecha = calculada.FechaInicio.Date, ReservaPeriodica = Convert.ToInt32(calculada.ReservaPeriodica.Id) });
 

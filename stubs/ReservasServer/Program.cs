@@ -63,7 +63,9 @@ app.MapPost("/Methods.asmx/getEstanciasAndRservasPeriodicas", (HttpRequest req) 
     DateTime fecha = Fecha(f["fecha"]);
     List<object> estancias = Mapeo.Leer(con, typeof(Estancia), "Servicio = @servicio AND Entidad = @entidad AND FechaInicio >= @desde AND FechaInicio < @hasta",
         ("servicio", long.Parse(f["servicio"])), ("entidad", long.Parse(f["entidad"])), ("desde", fecha), ("hasta", fecha.AddDays(1)));
-    estancias.AddRange(ReservaPeriodica.GetEstanciasCalculadasDeReservas(fecha, f["servicio"], f["entidad"]));
+    // A calculated booking whose hours a stored stay already holds is left out, as the day timeline does.
+    estancias.AddRange(ReservaPeriodica.GetEstanciasCalculadasDeReservas(fecha, f["servicio"], f["entidad"])
+        .Where(c => !estancias.Cast<Estancia>().Any(e => e.FechaInicio == c.FechaInicio && e.FechaFin == c.FechaFin)).ToList());
     return estancias;
 }));
 
