@@ -146,10 +146,19 @@ namespace SportService.Tests
             Assert.Equal(new[] { real.Id }, dia.Select(e => e.Id));
         }
 
+        // The shape of the screen's own classes (ctrlServicioEstadistica), which reads the answer.
+        private class EstadisticaInfo
+        {
+            public int CantEstancias { get; set; }
+            public int TotalHoras { get; set; }
+            public double TotalEsperado { get; set; }
+            public double TotalRecaudado { get; set; }
+        }
+
         private class Estadistica
         {
             public DateTime Fecha { get; set; }
-            public Dictionary<string, double> Info { get; set; }
+            public EstadisticaInfo Info { get; set; }
         }
 
         [Fact]
@@ -166,8 +175,8 @@ namespace SportService.Tests
             List<Estadistica> dias = WebQuery.RequestMethod<List<Estadistica>>("getEstadisticasServicioPorDias", "fechaInicio", "01/05/2030", "fechaFin", "03/05/2030", "servicio", servicio.Id);
 
             Assert.Equal(new[] { 1, 2, 3 }, dias.Select(d => d.Fecha.Day));
-            Assert.Equal(new Dictionary<string, double> { ["CantEstancias"] = 2, ["TotalHoras"] = 3, ["TotalEsperado"] = 150000, ["TotalRecaudado"] = 100000 }, dias[1].Info);
-            Assert.Equal(0, dias[0].Info["CantEstancias"]);
+            Assert.Equal((2, 3, 150000d, 100000d), (dias[1].Info.CantEstancias, dias[1].Info.TotalHoras, dias[1].Info.TotalEsperado, dias[1].Info.TotalRecaudado));
+            Assert.Equal((0, 0), (dias[0].Info.CantEstancias, dias[0].Info.TotalHoras));
         }
 
         [Fact]

@@ -72,7 +72,7 @@ app.MapPost("/Methods.asmx/getEstanciasAndRservasPeriodicas", (HttpRequest req) 
 app.MapPost("/Methods.asmx/getEstadisticasServicioPorDias", (HttpRequest req) => Responder(req, (f, con) =>
 {
     DateTime inicio = Fecha(f["fechaInicio"]), fin = Fecha(f["fechaFin"]);
-    using NpgsqlCommand cmd = new("SELECT e.FechaInicio::date, count(*), sum(ceil(extract(epoch FROM e.FechaFin - e.FechaInicio) / 3600)), sum(e.ValorFinal), " +
+    using NpgsqlCommand cmd = new("SELECT e.FechaInicio::date, count(*), sum(ceil(extract(epoch FROM e.FechaFin - e.FechaInicio) / 3600))::int, sum(e.ValorFinal), " +
         "sum((SELECT coalesce(sum(p.Valor), 0) FROM Pago p WHERE p.Estancia = e.Id)) FROM Estancia e " +
         "WHERE e.Servicio = @servicio AND e.Estado <> 'CANCELADO' AND e.FechaInicio >= @desde AND e.FechaInicio < @hasta GROUP BY 1", con);
     cmd.Parameters.AddWithValue("servicio", long.Parse(f["servicio"]));
@@ -81,10 +81,10 @@ app.MapPost("/Methods.asmx/getEstadisticasServicioPorDias", (HttpRequest req) =>
     Dictionary<DateTime, object> dias = new();
     using (NpgsqlDataReader r = cmd.ExecuteReader())
         while (r.Read())
-            dias[r.GetDateTime(0)] = new { CantEstancias = r.GetInt64(1), TotalHoras = r.GetDecimal(2), TotalEsperado = r.GetDecimal(3), TotalRecaudado = r.GetDecimal(4) };
+            dias[r.GetDateTime(0)] = new { CantEstancias = r.GetInt64(1), TotalHoras = r.GetInt32(2), TotalEsperado = r.GetDecimal(3), TotalRecaudado = r.GetDecimal(4) };
     List<object> lista = new();
     for (DateTime dia = inicio; dia <= fin; dia = dia.AddDays(1))
-        lista.Add(new { Fecha = dia, Info = dias.GetValueOrDefault(dia, new { CantEstancias = 0L, TotalHoras = 0m, TotalEsperado = 0m, TotalRecaudado = 0m }) });
+        lista.Add(new { Fecha = dia, Info = dias.GetValueOrDefault(dia, new { CantEstancias = 0L, TotalHoras = 0, TotalEsperado = 0m, TotalRecaudado = 0m }) });
     return lista;
 }));
 
