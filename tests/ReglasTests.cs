@@ -58,6 +58,16 @@ namespace SportService.Tests
         }
 
         [Fact]
+        public void GetListaEstanciasHastaFecha_MensualVuelveAlDiaDeInicioTrasUnMesCorto()
+        {
+            ReservaPeriodica reserva = new ReservaPeriodica { FechaDesde = new DateTime(2030, 1, 31), Intervalo = "MES", CantIntervalo = 1, HoraInicio = 18, CantTiempoReserva = 1 };
+
+            List<Estancia> lista = ReservaPeriodica.GetListaEstanciasHastaFecha(reserva, new DateTime(2030, 5, 31));
+
+            Assert.Equal("31/01 28/02 31/03 30/04 31/05", string.Join(" ", lista.Select(e => e.FechaInicio.ToString("dd'/'MM"))));
+        }
+
+        [Fact]
         public void Hora_24EsLaMedianocheDelDiaSiguiente()
         {
             Assert.Equal(new DateTime(2030, 1, 2), Hora.getHoraDate(24, new DateTime(2030, 1, 1)));

@@ -158,7 +158,7 @@ namespace SportServiceModel
             List<Estancia> estancias = new List<Estancia>();
             long servicio;
             long.TryParse(servicioId, out servicio);
-            List<ReservaPeriodica> reservas = WebQuery.GetWebList<ReservaPeriodica>("(Servicio = "+ servicio + ") AND (Estado = 'ACTIVO') AND ((FinalizaReserva = 1 AND FechaHasta >= '" + fecha.ToString("dd/MM/yyyy") + "') OR (FinalizaReserva = 0)) AND ('" + fecha.ToString("dd/MM/yyyy") + "' >= FechaDesde) ",entidadId);
+            List<ReservaPeriodica> reservas = WebQuery.GetWebList<ReservaPeriodica>("(Servicio = "+ servicio + ") AND (Estado = 'ACTIVO') AND ((FinalizaReserva = 1 AND FechaHasta >= '" + fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "') OR (FinalizaReserva = 0)) AND ('" + fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "' >= FechaDesde) ",entidadId);
 
             foreach (ReservaPeriodica rp in reservas)
             {
@@ -206,7 +206,8 @@ namespace SportServiceModel
                         break;
 
                     case "MES":
-                        fechaIterar = fechaIterar.AddMonths(reserva.CantIntervalo);
+                        // Counted from FechaDesde, so a day 31 that falls on the 28th of February is the 31st again in March.
+                        fechaIterar = reserva.FechaDesde.AddMonths(reserva.CantIntervalo * lista.Count);
                         break;
 
                 }
