@@ -1,6 +1,7 @@
 using AlveRen;
 using AlveRen.Web;
 using SportServiceModel;
+using System.Configuration;
 
 namespace SportServiceModel
 {
@@ -45,8 +46,9 @@ namespace SportServiceModel
 
             Conexion.host = "sqlhost.example\\SQLINSTANCE";
             Conexion.db = "ReservasDeportivas";
-            Conexion.user = "sa";
-            Conexion.pass = "<DB_PASSWORD>";
+            // The database's account comes from the settings (App.config or Web.config) of the program that needs it, not from this assembly.
+            Conexion.user = ConfigurationManager.AppSettings["ConexionUser"];
+            Conexion.pass = ConfigurationManager.AppSettings["ConexionPass"];
         }
     }
 }
