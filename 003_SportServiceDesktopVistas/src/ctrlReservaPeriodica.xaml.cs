@@ -80,13 +80,15 @@ namespace SportServiceDesktop.Vistas
             var confirma = Mensaje.Show("¿Esta seguro que desea " + btnPausar.ToolTip.ToString() + "?", "Confirmación", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if(confirma == MessageBoxResult.Yes)
             {
-                // Any status other than ACTIVO becomes ACTIVO.
+                // Any status other than ACTIVO becomes ACTIVO. A save that fails puts the old status back.
+                string estadoAnterior = ReservaActual.Estado;
                 if (ReservaActual.Estado == "ACTIVO") ReservaActual.Estado = "INACTIVO";
                 else ReservaActual.Estado = "ACTIVO";
                 var res = new AlveRen.Sql.Comando();
                 Loading.SetCargando(this, "Cambiando...", null);
                 res = await System.Threading.Tasks.Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ReservaActual));
                 Loading.RemoveCargando(this);
+                if (res.TipoRespuesta != AlveRen.Sql.TipoRespuesta.Ok) ReservaActual.Estado = estadoAnterior;
                 switch (res.TipoRespuesta)
                 {
                     case AlveRen.Sql.TipoRespuesta.Ok:

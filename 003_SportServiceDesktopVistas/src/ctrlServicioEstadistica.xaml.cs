@@ -44,13 +44,16 @@ namespace SportServiceDesktop.Vistas
                 var fechaDesde = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 var fechaHasta = fechaDesde.AddMonths(1).AddDays(-1);
 
-                // If the request throws, or ServicioActual is null, Estadisticas keeps its earlier
-                // value, so nothing is drawn when that was null.
-                Estadisticas = await Task.Run(() => WebQuery.RequestMethod<List<Estadistica>>("getEstadisticasServicioPorDias", "fechaInicio", fechaDesde.ToString("dd/MM/yyyy"), "fechaFin", fechaHasta.ToString("dd/MM/yyyy"), "servicio", ServicioActual.Id));
+                // If the request throws, or ServicioActual is null, the user is told and nothing is drawn.
+                Estadisticas = await Task.Run(() => WebQuery.RequestMethod<List<Estadistica>>("getEstadisticasServicioPorDias", "fechaInicio", fechaDesde.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "fechaFin", fechaHasta.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "servicio", ServicioActual.Id));
 
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Estadisticas = null;
+                Mensaje.Show(ex.Message, "Error Interno");
+            }
 
             Loading.RemoveCargando(this);
 
@@ -119,11 +122,10 @@ namespace SportServiceDesktop.Vistas
                     }
                 });
 
-                // This is set only after every day has been added, and stays false when no figures
-                // arrived.
-                TerminoGrafico = true;
-
             }
+            // This is set after every day has been added, or when no figures arrived, so that
+            // frmServicioEstadisticas goes on to the next service.
+            TerminoGrafico = true;
         }
 
         private void Grafico_DataClick(object sender, ChartPoint chartPoint)

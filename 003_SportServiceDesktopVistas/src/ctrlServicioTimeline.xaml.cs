@@ -2,6 +2,7 @@ using AlveRen.WPF;
 using SportServiceModel;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -198,14 +199,15 @@ namespace SportServiceDesktop.Vistas
                 {
                     // The request runs off the UI thread. The date is sent as dd/MM/yyyy, and the
                     // code after the await continues on the UI thread.
-                    ListaEstancias = await Task.Run(() => AlveRen.Web.WebQuery.RequestMethod<List<Estancia>>("getEstanciasAndRservasPeriodicas", "fecha", Fecha.ToString("dd/MM/yyyy"), "servicio", ServicioActual.Id, "entidad", Sesion.UsuarioActual.Entidad.Id));
+                    ListaEstancias = await Task.Run(() => AlveRen.Web.WebQuery.RequestMethod<List<Estancia>>("getEstanciasAndRservasPeriodicas", "fecha", Fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), "servicio", ServicioActual.Id, "entidad", Sesion.UsuarioActual.Entidad.Id));
                 }
                 catch (Exception ex)
                 {
-
+                    ListaEstancias = null;
+                    Mensaje.Show(ex.Message, "Error Interno");
                 }
 
-                // A null response is drawn as an empty day.
+                // A null response, or a failed request, is drawn as an empty day.
                 if (ListaEstancias == null)
                     ListaEstancias = new List<Estancia>();
 
@@ -286,12 +288,12 @@ namespace SportServiceDesktop.Vistas
 
             }
             // Rows come from whole hours, and minutes are ignored. For example, 09:00–11:00 with
-            // HoraInicio 8 gives row 1 and span 2. A stay ending on a later date gets a span past
-            // the last row, which the grid clamps to the bottom.
+            // HoraInicio 8 gives row 1 and span 2. A stay ending on a later date spans to the last
+            // row.
             int indexStart = estancia.FechaInicio.Hour - HoraInicio;
             int indexEnd = 0;
             if (estancia.FechaFin.Date > Fecha.Date)
-                indexEnd = HoraFin;
+                indexEnd = HoraFin - HoraInicio;
             else
                 indexEnd = estancia.FechaFin.Hour - HoraInicio;
 
@@ -323,8 +325,8 @@ namespace SportServiceDesktop.Vistas
             {
                 Grid.SetRow(card, indexStart);
                 // For stays loaded from the service, the end hour is exclusive, so the span is end
-                // minus start.
-                Grid.SetRowSpan(card, indexEnd - indexStart);
+                // minus start, and one row for a stay within a single hour.
+                Grid.SetRowSpan(card, Math.Max(1, indexEnd - indexStart));
                 card.Tag = estancia;
                 card.IsHitTestVisible = true;
                 card.MouseDown += CardActual_MouseDown;
@@ -375,7 +377,7 @@ namespace SportServiceDesktop.Vistas
 
         private void Border_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Border_MouseUp(object sender, MouseButtonEventArgs e)

@@ -461,9 +461,12 @@ namespace SportServiceDesktop.Vistas
             e.Handled = regex.IsMatch(e.Text);
         }
 
-        private void BtnNuevoCliente_Click(object sender, RoutedEventArgs e)
+        private async void BtnNuevoCliente_Click(object sender, RoutedEventArgs e)
         {
             object res = Wind.Show(new frmClienteReg { }, "Nuevo Cliente", this, 500, 400, false, false);
+
+            if (res != null)
+                await CargarClientes();
         }
 
         private async void BtRegistrarPago_Click(object sender, RoutedEventArgs e)

@@ -34,6 +34,7 @@ namespace SportServiceDesktop.Vistas
 
             Loading.RemoveCargando(this);
 
+            pnlServicios.Children.Clear();
             foreach(Servicio servicio in ListaServicios)
             {
                 ctrlServicioEstadistica control = CrearHeader(servicio);

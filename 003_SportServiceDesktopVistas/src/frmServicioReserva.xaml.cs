@@ -49,6 +49,7 @@ namespace SportServiceDesktop.Vistas
             AlveRen.WPF.Loading.RemoveCargando(this);
             // Headers are built once per load. Timelines are rebuilt on every day change in the
             // same order, so each column stays under its header.
+            pnlZonasHeader.Children.Clear();
             foreach (var item in ListaServicios)
             {
                 pnlZonasHeader.Children.Add(CrearHeader(item));
@@ -96,7 +97,7 @@ namespace SportServiceDesktop.Vistas
 
         private void BtnHoy_Click(object sender, RoutedEventArgs e)
         {
-            DiaActual = DateTime.Now;
+            DiaActual = DateTime.Now.Date;
             ActualizarDia();
         }
 
