@@ -318,7 +318,7 @@ namespace AlveRen.WPF
 
         private static void TakeScreenshotPrivate(string strFilename)
         {
-            strFilename += ".bmp";
+            strFilename += ".png";
 
             BitmapSource source = CopyScreen();
 

@@ -138,8 +138,10 @@ namespace AlveRen.WPF.Scheduler
             pnlCategoriasSemana.Children.Clear();
             pnlZonasHeader.Children.Clear();
             LimpiarTimeline();
-            // Only the collection held at construction is watched. A collection assigned to
-            // Categorias later does not trigger RenderizarControl.
+            // Each control holds a collection of its own, not the metadata's shared default. Only the
+            // collection held at construction is watched. A collection assigned to Categorias later
+            // does not trigger RenderizarControl.
+            Categorias = new TrulyObservableCollection<SchedulerCategory>();
             Categorias.CollectionChanged += Categorias_CollectionChanged;
         }
 

@@ -248,14 +248,16 @@ namespace AlveRen.WPF.Scheduler
         {
             var color = evento.ColorFondo;
 
-            // Only the hour is read, so an event from 10:30 starts on the 10:00 row.
+            // Only the hour is read, so an event from 10:30 starts on the 10:00 row. An event that
+            // began on an earlier day starts on the first row.
             var horaInicio = evento.FechaDesde.Hour - ParentControl.HoraInicio;
+            if (System.DateTime.Compare(evento.FechaDesde.Date, Fecha.Date) < 0) horaInicio = 0;
 
             int horaFin = 0;
 
             if (System.DateTime.Compare(evento.FechaHasta.Date, Fecha.Date) > 0)
             {
-                horaFin = ParentControl.HoraFin;
+                horaFin = ParentControl.HoraFin - ParentControl.HoraInicio;
             }
             else
             {
@@ -292,7 +294,8 @@ namespace AlveRen.WPF.Scheduler
             else
             {
                 Grid.SetRow(card, indexStart);
-                Grid.SetRowSpan(card, indexEnd - indexStart);
+                // At least one row, for an event within a single hour.
+                Grid.SetRowSpan(card, Math.Max(1, indexEnd - indexStart));
                 card.Tag = evento;
                 card.IsHitTestVisible = true;
                 card.MouseDown += CardActual_MouseDown;
@@ -360,7 +363,7 @@ namespace AlveRen.WPF.Scheduler
 
         private void Border_MouseLeave(object sender, MouseEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
 
         private void Border_MouseUp(object sender, MouseButtonEventArgs e)
