@@ -25,7 +25,7 @@ sql "-c \"ALTER USER postgres PASSWORD '$RESERVAS_DB_PASSWORD'\""
 [ "${1:-}" = test ] && sql "-c 'DROP DATABASE IF EXISTS reservas_test WITH (FORCE)'"
 if ! su postgres -c "psql -lqt" | cut -d'|' -f1 | grep -qw "$RESERVAS_DB_NAME"; then
   su postgres -c "createdb $RESERVAS_DB_NAME"
-  sql "-d $RESERVAS_DB_NAME" < 002_SportServiceModel/db/schema.sql
+  sql "-d $RESERVAS_DB_NAME" < SportServiceModel/db/schema.sql
   [ "${1:-}" = test ] || sql "-d $RESERVAS_DB_NAME" < stubs/seed.sql
 fi
 
