@@ -171,17 +171,12 @@ namespace AlveRen.WPF
             Panel.SetZIndex(control, 10);
             Grid.SetColumnSpan(control, 10);
             Grid.SetRowSpan(control, 10);
-            Grid parentgrid = new Grid();
-            UIElement element = new UIElement();
-
-                parentgrid = (Grid)((ContentControl)ventana).Content;
-                parentgrid.Children.Add(control);
-                // The Tag set next holds this overlay for RemoveCargando and replaces any earlier
-                // Tag; a second call adds another overlay and only the newest is tracked.
-                element = (UIElement)(ContentControl)ventana;
-
+            Grid parentgrid = (Grid)((ContentControl)ventana).Content;
+            parentgrid.Children.Add(control);
+            // The Tag set next holds this overlay for RemoveCargando and replaces any earlier
+            // Tag; a second call adds another overlay and only the newest is tracked.
             ((ContentControl)ventana).Tag = control; // UIElement para poder eliminarlo despues, porque no usa el child del child
-            element.IsEnabled = false;
+            ((ContentControl)ventana).IsEnabled = false;
             
         }
 
@@ -192,11 +187,9 @@ namespace AlveRen.WPF
         /// <returns></returns>
         public static Loading GetLoadingControl(object ventana)
         {
-            Grid parentgrid = new Grid();
-            UIElement element = new UIElement();
             Loading control = null;
 
-            parentgrid = (Grid)((ContentControl)ventana).Content;
+            Grid parentgrid = (Grid)((ContentControl)ventana).Content;
             // Returns the first Loading child, or null if none; failed casts on other children are
             // swallowed. With two overlays this may differ from the one in Tag.
             foreach (UIElement item in parentgrid.Children)
@@ -260,17 +253,13 @@ namespace AlveRen.WPF
         /// <param name="ventana">Ventana o control al que esta asociado el control Loading</param>
         public static void RemoveCargando(object ventana)
         {
-            Grid parentgrid = new Grid();
-            UIElement element = new UIElement();
-
-            parentgrid = (Grid)((ContentControl)ventana).Content;
+            Grid parentgrid = (Grid)((ContentControl)ventana).Content;
             // Removal goes by Tag, not by searching the grid; the cast throws if Tag holds
             // anything but a Loading or null.
-            UIElement controltoremove = (Loading)((ContentControl)ventana).Tag; ;
+            UIElement controltoremove = (Loading)((ContentControl)ventana).Tag;
             parentgrid.Children.Remove(controltoremove);
             ((ContentControl)ventana).Tag = null;
-            element = (UIElement)(ContentControl)ventana;
-            element.IsEnabled = true;
+            ((ContentControl)ventana).IsEnabled = true;
         }
     }
 }

@@ -61,7 +61,7 @@ namespace AlveRen.WPF
 
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
-            return internalShow(messageBoxText, caption, button, icon); ;
+            return internalShow(messageBoxText, caption, button, icon);
         }
 
         protected static MessageBoxResult internalShow(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)

@@ -49,8 +49,7 @@ namespace AlveRen.WPF
             ctrlExNotification control = new ctrlExNotification();
             control.ItemEx = ex;
 
-            object Dialog = Wind.Show(control, "Error interno no controlado", Data.PantallaPrincipal, 500, 550, false, false, false);
-            return Dialog;
+            return Wind.Show(control, "Error interno no controlado", Data.PantallaPrincipal, 500, 550, false, false, false);
         }
 
         private void btnAceptar_Click(object sender, RoutedEventArgs e)
@@ -149,7 +148,7 @@ namespace AlveRen.WPF
                             client.Headers.Add("data", idSqlError);
                             await Task.Run(() => client.UploadFile(new Uri("http://files.example/SetErrorPicture.ashx"), "POST", ItemEx.CapturaRuta));
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -191,8 +190,7 @@ namespace AlveRen.WPF
                 // is called.
                 using (System.IO.StreamWriter writer = new System.IO.StreamWriter(request.GetRequestStream()))
                 {
-                    string json = data;
-                    writer.Write(json);
+                    writer.Write(data);
                     writer.Flush();
                     writer.Close();
                 }
@@ -271,7 +269,7 @@ namespace AlveRen.WPF
             {
                 ExceptionToScreenshot();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -759,10 +757,7 @@ namespace AlveRen.WPF
         /// </summary>
         private static DateTime AssemblyBuildDate(Assembly objAssembly, bool blnForceFileDate = false)
         {
-            Version objVersion = objAssembly.GetName().Version;
-            DateTime dtmBuild = AssemblyFileTime(objAssembly);
-
-            return dtmBuild;
+            return AssemblyFileTime(objAssembly);
         }
 
         /// <summary>
@@ -793,10 +788,9 @@ namespace AlveRen.WPF
             {
                 // Takes the first address for the host name, which may be IPv4 or IPv6; the
                 // loopback text is returned when the lookup throws.
-                string ip = System.Net.Dns.GetHostByName(System.Net.Dns.GetHostName()).AddressList[0].ToString();
-                return ip;
+                return System.Net.Dns.GetHostByName(System.Net.Dns.GetHostName()).AddressList[0].ToString();
             }
-            catch (Exception exIP)
+            catch (Exception)
             {
                 return "127.0.0.1";
             }
@@ -821,7 +815,7 @@ namespace AlveRen.WPF
             {
                 return WindowsIdentity.GetCurrent().Name;
             }
-            catch (Exception exWindows)
+            catch (Exception)
             {
                 return "";
             }
@@ -833,7 +827,7 @@ namespace AlveRen.WPF
             {
                 return System.Environment.UserDomainName + "\\" + System.Environment.UserName;
             }
-            catch (Exception exEnvironment)
+            catch (Exception)
             {
                 return "";
             }

@@ -84,9 +84,8 @@ namespace SportServiceDesktop.Vistas
                 string estadoAnterior = ReservaActual.Estado;
                 if (ReservaActual.Estado == "ACTIVO") ReservaActual.Estado = "INACTIVO";
                 else ReservaActual.Estado = "ACTIVO";
-                var res = new AlveRen.Sql.Comando();
                 Loading.SetCargando(this, "Cambiando...", null);
-                res = await System.Threading.Tasks.Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ReservaActual));
+                var res = await System.Threading.Tasks.Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ReservaActual));
                 Loading.RemoveCargando(this);
                 if (res.TipoRespuesta != AlveRen.Sql.TipoRespuesta.Ok) ReservaActual.Estado = estadoAnterior;
                 switch (res.TipoRespuesta)

@@ -60,7 +60,6 @@ namespace SportServiceDesktop.Vistas
 
             if (Estadisticas != null)
             {
-                Estadisticas.ToString();
                 ChartValues<string> SerieFechas = new ChartValues<string>();
                 ChartValues<double> SerieHoras = new ChartValues<double>();
                 ChartValues<double> SerieDineroEsperado = new ChartValues<double>();

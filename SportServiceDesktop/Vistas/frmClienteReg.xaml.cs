@@ -88,12 +88,10 @@ namespace SportServiceDesktop.Vistas
         {
             ClienteActual = GetObjeto();
 
-            Comando res = new Comando();
-
             Loading.SetCargando(this, "Guardando...", null);
 
 
-            res = await Task.Run(() => WebQuery.SaveObject(ClienteActual));
+            Comando res = await Task.Run(() => WebQuery.SaveObject(ClienteActual));
 
 
             Loading.RemoveCargando(this);

@@ -204,10 +204,8 @@ namespace SportServiceDesktop.Vistas
 
         private async void Guardar()
         {
-            Comando res = new Comando();
-
             Loading.SetCargando(this, "Guardando...");
-            res = await Task.Run(() => WebQuery.SaveObject(EstanciaActual));
+            Comando res = await Task.Run(() => WebQuery.SaveObject(EstanciaActual));
             Loading.RemoveCargando(this);
 
             switch (res.TipoRespuesta)
@@ -346,9 +344,8 @@ namespace SportServiceDesktop.Vistas
         {
             var cliente = GetObjetoCliente();
 
-            Comando res = new Comando();
             Loading.SetCargando(this, "Guardando Cliente...");
-            res = await Task.Run(() => WebQuery.SaveObject(cliente));
+            Comando res = await Task.Run(() => WebQuery.SaveObject(cliente));
             Loading.RemoveCargando(this);
 
             switch (res.TipoRespuesta)
@@ -413,9 +410,8 @@ namespace SportServiceDesktop.Vistas
                             ReservaPeriodica = Convert.ToInt32(EstanciaActual.ReservaPeriodica.Id)
                         };
 
-                        Comando res = new Comando();
                         Loading.SetCargando(this, "Guardando Cancelación...");
-                        res = await Task.Run(() => WebQuery.SaveObject(nuevoDetalle));
+                        Comando res = await Task.Run(() => WebQuery.SaveObject(nuevoDetalle));
                         Loading.RemoveCargando(this);
 
                         switch (res.TipoRespuesta)

@@ -104,9 +104,8 @@ namespace SportServiceDesktop.Vistas
             }
 
             //SUBMIT
-            Comando res = new Comando();
             Loading.SetCargando(this, "Guardando...");
-            res = await Task.Run(() => WebQuery.SaveObject(PagoActual));
+            Comando res = await Task.Run(() => WebQuery.SaveObject(PagoActual));
             Loading.RemoveCargando(this);
 
             //RESPUESTA

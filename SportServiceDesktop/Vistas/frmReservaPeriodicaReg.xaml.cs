@@ -127,9 +127,8 @@ namespace SportServiceDesktop.Vistas
         {
             ReservaActual = GetObjeto();
 
-            Comando res = new Comando();
             AlveRen.WPF.Loading.SetCargando(this, "Guardando...");
-            res = await Task.Run(() => WebQuery.SaveObject(ReservaActual));
+            Comando res = await Task.Run(() => WebQuery.SaveObject(ReservaActual));
             AlveRen.WPF.Loading.RemoveCargando(this);
 
             // On ErrorInterno or ErrorInvalidos the form stays open, so the user can correct the data and

@@ -81,9 +81,8 @@ namespace SportServiceDesktop.Vistas
         {
             // Fields are read on the UI thread before the save moves to a worker thread.
             ServicioActual = GetObjeto();
-            AlveRen.Sql.Comando res = new AlveRen.Sql.Comando();
             Loading.SetCargando(this, "Guardando...");
-            res = await Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ServicioActual));
+            AlveRen.Sql.Comando res = await Task.Run(() => AlveRen.Web.WebQuery.SaveObject(ServicioActual));
             Loading.RemoveCargando(this);
             switch (res.TipoRespuesta)
             {
