@@ -126,8 +126,8 @@ namespace SportServiceModel
                         texto = "Cada " + CantIntervalo + " semanas";
                     }
 
-                    CultureInfo cc = new CultureInfo("Es-Es");
-                    texto += ", el " + cc.DateTimeFormat.GetDayName(Fecha.DayOfWeek).Capitalize() + ".";
+                    CultureInfo cultura = new CultureInfo("Es-Es");
+                    texto += ", el " + cultura.DateTimeFormat.GetDayName(Fecha.DayOfWeek).Capitalize() + ".";
                     break;
 
                 case "MES":

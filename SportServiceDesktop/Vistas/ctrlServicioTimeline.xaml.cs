@@ -30,12 +30,12 @@ namespace SportServiceDesktop.Vistas
         public Servicio ServicioActual { get; set; }
         public List<Estancia> ListaEstancias { get; set; }
         public bool Horas { get; set; }
-        private DateTime cd = new DateTime();
+        private DateTime fecha = new DateTime();
 
         public DateTime Fecha
         {
-            get { return cd; }
-            set { cd = value; }
+            get { return fecha; }
+            set { fecha = value; }
         }
 
         public int HoraInicio { get; set; }
@@ -156,7 +156,7 @@ namespace SportServiceDesktop.Vistas
                 {
                     Grid.SetRow(borderHoraActual, index);
 
-                    double mpixel = AltoHora / 60;
+                    double alturaMinuto = AltoHora / 60;
 
                     borderHoraActual.BorderBrush = Brushes.Red;
 
@@ -164,9 +164,9 @@ namespace SportServiceDesktop.Vistas
                     // At or after HoraFin, WPF clamps the row to the last one, and the 59-minute
                     // offset pins the marker to that row's bottom.
                     if (index < (HoraFin - HoraInicio))
-                        topMargin = HoraActual.Minute * mpixel;
+                        topMargin = HoraActual.Minute * alturaMinuto;
                     else
-                        topMargin = 59 * mpixel;
+                        topMargin = 59 * alturaMinuto;
 
                     borderHoraActual.Margin = new Thickness(0, topMargin, 0, -1);
                 }
@@ -472,11 +472,11 @@ namespace SportServiceDesktop.Vistas
 
         private object GestionarEstancia(Estancia estancia)
         {
-            var estRe = new frmEstanciaReg()
+            var frmEstancia = new frmEstanciaReg()
             {
                 EstanciaActual = estancia
             };
-            return Wind.Show(estRe, "Datos de Estancia", this, 550, 600, false, false, true);
+            return Wind.Show(frmEstancia, "Datos de Estancia", this, 550, 600, false, false, true);
         }
 
         private bool HoraValida(Border border)

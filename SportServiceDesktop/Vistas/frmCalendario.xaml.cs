@@ -175,10 +175,10 @@ namespace SportServiceDesktop.Vistas
             {
             frmEstanciaReg frmEstancia = new frmEstanciaReg();
             frmEstancia.EstanciaActual = estancia;
-            var ganado = Wind.Show(frmEstancia, "Datos de Estancia", OwnerMainWindow: this, width: 550, height: 600);
+            var resultado = Wind.Show(frmEstancia, "Datos de Estancia", OwnerMainWindow: this, width: 550, height: 600);
             // A non-null dialog result means the stay was saved, so the whole day is reloaded
             // through the parent scheduler.
-            if (ganado != null)
+            if (resultado != null)
                 ctrl.ParentControl.ActualizarFecha();
             }
         #endregion

@@ -196,7 +196,7 @@ namespace SportServiceDesktop.Vistas
 
         #endregion
 
-        #region Botonos
+        #region Botones
         private void btnCancelar_Click(object sender, RoutedEventArgs e)
         {
             Wind.Close(null, this);
@@ -228,7 +228,7 @@ namespace SportServiceDesktop.Vistas
         }
         private async void NotificarPorSMS(Estancia estancia)
         {
-            string msjt = "SportService, Hola "
+            string mensaje = "SportService, Hola "
                             + EstanciaActual.Cliente.Nombres
                             + " su reserva en "
                             + Sesion.UsuarioActual.Entidad.Nombre
@@ -242,7 +242,7 @@ namespace SportServiceDesktop.Vistas
             {
                 if (EstanciaActual.Cliente.Telefono1.Length == 10)
                 {
-                    await Task.Run(() => SmsControl.EnviarSMS(EstanciaActual.Cliente.Telefono1, msjt));
+                    await Task.Run(() => SmsControl.EnviarSMS(EstanciaActual.Cliente.Telefono1, mensaje));
                 }
             }
 
@@ -250,7 +250,7 @@ namespace SportServiceDesktop.Vistas
             {
                 if (EstanciaActual.Cliente.Telefono2.Length == 10)
                 {
-                    await Task.Run(() => SmsControl.EnviarSMS(EstanciaActual.Cliente.Telefono2, msjt));
+                    await Task.Run(() => SmsControl.EnviarSMS(EstanciaActual.Cliente.Telefono2, mensaje));
                 }
             }
         }

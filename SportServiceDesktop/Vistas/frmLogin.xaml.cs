@@ -66,7 +66,7 @@ namespace SportServiceDesktop.Vistas
         }
         #endregion
 
-        #region Botonos
+        #region Botones
         private async void BtnIngresar_Click(object sender, RoutedEventArgs e)
         {
             await Ingresar();
